@@ -1,0 +1,51 @@
+using System.Configuration;
+using System.Runtime.CompilerServices;
+
+namespace SyriNix
+{
+	internal class AppConfig
+	{
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static string GetValue(string key)
+		{
+			string result = null;
+			bool flag = AppConfig.config.AppSettings.Settings[key] != null;
+			if (flag)
+			{
+				result = AppConfig.config.AppSettings.Settings[key].Value;
+			}
+			return result;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static void SetValue(string key, string value)
+		{
+			bool flag = AppConfig.config.AppSettings.Settings[key] != null;
+			if (flag)
+			{
+				AppConfig.config.AppSettings.Settings[key].Value = value;
+			}
+			else
+			{
+				AppConfig.config.AppSettings.Settings.Add(key, value);
+			}
+			// Modified mode writes only changed settings, so each SetValue costs one file write.
+			AppConfig.config.Save(ConfigurationSaveMode.Modified);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static void DelValue(string key)
+		{
+			// Only the in-memory copy changes; the removal reaches disk only if a later SetValue
+			// saves.
+			AppConfig.config.AppSettings.Settings.Remove(key);
+		}
+
+		/// <summary>
+		/// Opened once per process with ConfigurationUserLevel.None, so every call reads and writes
+		/// the executable's own .config file, and edits made by other processes after startup are
+		/// not seen.
+		/// </summary>
+		private static Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+	}
+}
