@@ -172,10 +172,10 @@ namespace SyriNix
             if (this.refpayrec)
             {
                 this.refpayrec = false;
-                if (File.Exists(this.userPath + "payinfo"))
+                if (File.Exists(this.userPath + "payRec.txt"))
                 {
                     labPayRec.Visible = false;
-                    this.payrecls = File.ReadAllLines(this.userPath + "payinfo", Encoding.UTF8);
+                    this.payrecls = File.ReadAllLines(this.userPath + "payRec.txt", Encoding.UTF8);
                     if (this.appVer > 0)
                         this.setLvPay(payrecls);
                 }
@@ -487,8 +487,8 @@ namespace SyriNix
             }
             else
             {
-                myData = new MyDataSql(Network.GetStr(2), "paydata", Network.UserEmail, isAct);
-                if (txtCurrentPw.Text == this.myData.MyQuery(Network.UserEmail, "password"))
+                myData = new MyDataSql(Network.GetStr(2), "User_email", Network.UserEmail, isAct);
+                if (txtCurrentPw.Text == this.myData.MyQuery(Network.UserEmail, "User_key"))
                 {
                     if (string.IsNullOrEmpty(txtNewPw.Text.Trim()))
                     {
@@ -499,7 +499,7 @@ namespace SyriNix
                         if (txtNewPw.Text.Trim() == txtNewPw2.Text)
                         {
                             List<String[]> list = new List<String[]>();
-                            this.myData.MyList(list, "password", txtNewPw.Text.Trim());
+                            this.myData.MyList(list, "User_key", txtNewPw.Text.Trim());
                             this.myData.MyAdd(Network.UserEmail, list);
                             Mbase.SetReg("firstrun", "N");
                             Mbase.SetReg("firstrun1", "N");

@@ -130,7 +130,7 @@ namespace SyriNix
             var t = (int)myEarn;
             if (MessageBox.Show(@"您的账户余额为：" + myEarn.ToString("#0.0") + @"元，可提现" + t + @"元，马上体验“秒结”功能，快速提走您的积分。", @"提示", MessageBoxButtons.OKCancel, MessageBoxIcon.Information) != DialogResult.OK) return;
             
-            var s = Mbase.GetTime(Network.GetStr(3)).ToString("yyyyMMddHHmm");
+            var s = Mbase.GetTime(Network.GetStr(3)).ToString("yyyy-MM-dd HH:mm");
             if (s == @"0")
             {
                 MessageBox.Show(@"时间验证失败，内部不最大，积分暂时无法提现。", @"对不起", MessageBoxButtons.OK, MessageBoxIcon.Warning);

@@ -561,9 +561,9 @@ namespace SyriNix
         {
             if (MessageBox.Show("是否为[ " + Network.UserEmail + " ]切换账号?", "友情链接", MessageBoxButtons.YesNo, MessageBoxIcon.Information) == DialogResult.Yes)
             {
-                // The auto-login flags are cleared before exiting, so the next start asks for an
-                // account instead of signing in again.
-                Mbase.SetReg("autoLogin", "false");
+                // The auto-login flag that the login form reads is cleared before exiting, so its
+                // box starts unchecked at the next start.
+                Mbase.SetReg("isAutoLogin", "false");
                 Mbase.SetReg("usrWin", "false");
                 Mbase.SetReg("isAutoRun", "false");
                 Application.Exit();
@@ -594,7 +594,7 @@ namespace SyriNix
             // Only the twelfth entry (index 11) also gets the account email and ID appended.
             if (this.intRefgj == 11)
             {
-                this.txtGjInfo.AppendText(ggLs[0] + thisTime + ggLs[1] + Network.UserEmail + " (" + this.labID.Text + Environment.NewLine);//添加用户信息
+                this.txtGjInfo.AppendText(ggLs[0] + thisTime + ggLs[1] + Network.UserEmail + " (" + this.labID.Text + ")" + Environment.NewLine);//添加用户信息
             }
             else
             {

@@ -79,7 +79,7 @@ namespace SyriNix
                     if (!string.IsNullOrEmpty(accountNo))
                     {
                         string tag = Network.GetValue(str, "tag", "&");
-                        myData = new MyDataSql(Network.GetStr(2), "accountno", Network.UserEmail, isAct);
+                        myData = new MyDataSql(Network.GetStr(2), "Email", Network.UserEmail, isAct);
                         List<string[]> sqlColums = new List<string[]>();
                         myData.MyList(sqlColums, "text", accountNo);
 

@@ -112,7 +112,7 @@ namespace SyriNix
             DataRow row = tbl.Rows.Find(prikey);
             if (row == null)
             {
-                return "Y";
+                return "MysqlWrong";
             }
             return row[key].ToString();
         }
