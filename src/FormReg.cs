@@ -190,7 +190,7 @@ namespace SyriNix
             this.btnClose.FlatAppearance.MouseOverBackColor = Color.FromArgb(224, 67, 67);
             this.btnClose.FlatStyle = FlatStyle.Flat;
             this.btnClose.Image = Resources.btn_close_normal;
-            this.btnClose.Location = new Point(345, 0);
+            this.btnClose.Location = new Point(349, 0);
             this.btnClose.Name = "btnClose";
             this.btnClose.Size = new Size(40, 23);
             this.btnClose.TabIndex = 4;
@@ -201,7 +201,7 @@ namespace SyriNix
             this.AutoScaleDimensions = new SizeF(7F, 17F);
             this.AutoScaleMode = AutoScaleMode.Font;
             this.BackgroundImageLayout = ImageLayout.Stretch;
-            this.ClientSize = new Size(385, 275);
+            this.ClientSize = new Size(389, 275);
             this.Controls.Add(this.labTitle);
             this.Controls.Add(this.wtxtEmail);
             this.Controls.Add(this.wtxtKey);

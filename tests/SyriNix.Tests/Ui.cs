@@ -54,7 +54,7 @@ namespace SyriNix.Tests
             });
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
-            Assert.True(thread.Join(TimeSpan.FromMinutes(3)), "the forms did not finish");
+            Assert.True(thread.Join(TimeSpan.FromSeconds(90)), "the forms did not finish");
             if (error != null)
             {
                 throw new Exception(error.Message, error);
@@ -177,6 +177,11 @@ namespace SyriNix.Tests
             data.MyList(list, "User_email", email);
             data.MyList(list, "User_key", password);
             data.MyList(list, "name", Mbase.GetRnd(8, true, false, false));
+            string[] defaults = { "User_act_key", "False", "isact", "False", "ERROR", "N", "regtime", "", "MyCalendarMark", "", "MyCharts", "0", "MyEarn", "0", "MyTodayProfit", "0", "MyPointToday", "0", "MyTodayEarn", "0" };
+            for (int i = 0; i < defaults.Length; i += 2)
+            {
+                data.MyList(list, defaults[i], defaults[i + 1]);
+            }
             for (int i = 0; i + 1 < columns.Length; i += 2)
             {
                 data.MyList(list, columns[i], columns[i + 1]);
