@@ -7,11 +7,11 @@ cd "$(dirname "$0")"
 PORT=8180
 CONN="Server=127.0.0.1;Port=3306;Database=syrinix;Uid=syrinix;Pwd=syrinix;SslMode=None;CharSet=utf8mb4"
 OUT=src/bin/Debug/net48
-export MONO_IOMAP=all
+export MONO_IOMAP=all FONTCONFIG_FILE=$PWD/fonts.conf
 mkdir -p .run
 
 need=""
-for p in mono-devel xvfb mariadb-server xdg-utils gcc; do dpkg -s "$p" >/dev/null 2>&1 || need="$need $p"; done
+for p in mono-devel xvfb mariadb-server xdg-utils gcc fonts-wqy-microhei; do dpkg -s "$p" >/dev/null 2>&1 || need="$need $p"; done
 if [ -n "$need" ]; then
     apt-get update -qq
     DEBIAN_FRONTEND=noninteractive apt-get install -y -qq $need >/dev/null
