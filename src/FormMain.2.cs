@@ -83,7 +83,9 @@ namespace SyriNix
             {
                 string[] strArray = new string[45];
                 Array.Copy(txtGjInfo.Lines, txtGjInfo.Lines.Length - 45, strArray, 0, 45);
-                txtGjInfo.Lines = strArray;
+                // Text, not Lines: Mono's Lines setter drops the last (empty) line, and the next
+                // entry would then run on from the one before.
+                txtGjInfo.Text = string.Join(Environment.NewLine, strArray);
             }
             refGjInfo();
         }

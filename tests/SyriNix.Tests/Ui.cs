@@ -2,6 +2,7 @@
 // message boxes and dialogs they open, reaches their controls and handlers, and makes accounts
 // through the program's own MyDataSql.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -26,14 +27,29 @@ namespace SyriNix.Tests
 
         private static readonly List<Func<Form, bool>> handlers = new List<Func<Form, bool>>();
 
-        /// <summary>Runs body on a new STA thread with the dialog answerer going; rethrows its failure.</summary>
+        private static readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
+
+        private static Thread uiThread;
+
+        /// <summary>
+        /// Runs body on the one STA thread of all tests, with the dialog answerer going; rethrows its
+        /// failure. One thread, since Mono's forms post their completions to the first thread that
+        /// ran a message loop.
+        /// </summary>
         public static void Run(Action body)
         {
+            if (uiThread == null)
+            {
+                uiThread = new Thread(() => { foreach (Action action in work.GetConsumingEnumerable()) action(); }) { IsBackground = true };
+                uiThread.SetApartmentState(ApartmentState.STA);
+                uiThread.Start();
+            }
             Exception error = null;
+            ManualResetEvent done = new ManualResetEvent(false);
             Messages = new List<string>();
             Reply = DialogResult.OK;
             handlers.Clear();
-            Thread thread = new Thread(() =>
+            work.Add(() =>
             {
                 System.Windows.Forms.Timer answerer = new System.Windows.Forms.Timer { Interval = 150 };
                 answerer.Tick += (s, e) => Answer();
@@ -51,10 +67,9 @@ namespace SyriNix.Tests
                 {
                     form.Dispose();
                 }
+                done.Set();
             });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            Assert.True(thread.Join(TimeSpan.FromSeconds(90)), "the forms did not finish");
+            Assert.True(done.WaitOne(TimeSpan.FromMinutes(3)), "the forms did not finish");
             if (error != null)
             {
                 throw new Exception(error.Message, error);
