@@ -17,7 +17,7 @@ namespace SyriNix
         private MyDataSql myData;
         private bool isAct;
         private short skinNum;
-        private string userPath = AppDomain.CurrentDomain.BaseDirectory + @"user\";
+        private string userPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"user\");
         private Random random = new Random();
         private List<Button> navBtn = new List<Button>();
         private int verScore = 10;
