@@ -40,7 +40,7 @@ if [ "${1:-start}" = test ]; then
     T=tests/SyriNix.Tests/bin/Debug/net48
     gcc -shared -fPIC -o $T/libuser32.dll.so stubs/user32.c
     xvfb-run -a -s "-screen 0 1280x1024x24" mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe \
-        $T/SyriNix.Tests.dll -noshadow -parallel none "${@:2}" | tee .run/tests.log
+        $T/SyriNix.Tests.dll -noshadow -parallel none "${@:2}" | tee .run/tests.log || true
     sed -n 's/.*Total: \([0-9]*\), Errors: \([0-9]*\), Failed: \([0-9]*\), Skipped: \([0-9]*\).*/echo "tests: $((\1-\2-\3-\4)) passed, $((\2+\3)) failed"/p' .run/tests.log | tail -1 | bash
     grep -q "Errors: 0, Failed: 0" .run/tests.log
 else
