@@ -22,9 +22,8 @@ namespace SyriNix.Tests
             Ui.Run(() =>
             {
                 Ui.Beat();
-                string email = Network.UserEmail = Ui.NewAccount("old1", false, columns);
-                FormMain form = new FormMain(new MyDataSql(Network.GetStr(2), "User_email", email, false), false, 0);
-                form.Show();
+                string email = Ui.NewAccount("old1", false, columns);
+                FormMain form = MainTests.Open(email);
                 Ui.Click(form, "btnAccount_Click");
                 // The registry's avatar loads in the background; Mono refuses a second load meanwhile.
                 Ui.WaitFor(() => Ui.Get(C(form, "picbHead"), "image_download") == null, "the avatar");

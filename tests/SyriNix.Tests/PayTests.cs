@@ -20,21 +20,14 @@ namespace SyriNix.Tests
 
         private static FormMain Open(string email, bool keep)
         {
-            Network.UserEmail = email;
-            FormMain form = new FormMain(new MyDataSql(Network.GetStr(2), "User_email", email, false), false, 0);
+            FormMain form = MainTests.Open(email);
             if (!keep)
             {
                 Mbase.SetReg("payState", "False");
                 File.Delete(Ui.Get(form, "userPath") + "payRec.txt");
             }
-            form.Show();
             Ui.Click(form, "btnPay_Click");
             return form;
-        }
-
-        private static T F<T>(Control form, string name) where T : Control
-        {
-            return Ui.Find<T>(form, name);
         }
 
         private static string[] Records(FormMain form)
@@ -62,10 +55,10 @@ namespace SyriNix.Tests
                 Assert.Equal("TRUE", Mbase.GetReg("payState"));
                 string date = Mbase.GetTime(Network.GetStr(3)).ToString("yyyy-MM-dd HH:mm");
                 Assert.Equal(new[] { date + ">150>0>4.5>7.5>150>138>92>00:00:00" }, Records(form));
-                ListView list = F<ListView>(form, "lvPayRec");
+                ListView list = Ui.Find<ListView>(form, "lvPayRec");
                 Assert.Equal(Records(form)[0] + ">申请中", Row(list.Items.Cast<ListViewItem>().Single()));
-                Assert.True(F<Button>(form, "btnRefPaying").Enabled);
-                Assert.False(F<Label>(Open(email, true), "labPayRec").Visible);
+                Assert.True(Ui.Find<Button>(form, "btnRefPaying").Enabled);
+                Assert.False(Ui.Find<Label>(Open(email, true), "labPayRec").Visible);
             });
         }
 
@@ -91,7 +84,7 @@ namespace SyriNix.Tests
                     Assert.Contains(c[3], Ui.Messages.Single());
                     Assert.Equal(c[1], Ui.Column(Network.UserEmail, "MyEarn"));
                     Assert.Empty(Records(form));
-                    Assert.Empty(F<ListView>(form, "lvPayRec").Items);
+                    Assert.Empty(Ui.Find<ListView>(form, "lvPayRec").Items);
                 }
             });
         }
@@ -103,15 +96,15 @@ namespace SyriNix.Tests
             {
                 FormMain form = Open("MyOpenID", "wx-5", "MyEarn", "120");
                 Ui.Click(form, "btnApply_Click");
-                ListView list = F<ListView>(form, "lvPayRec");
+                ListView list = Ui.Find<ListView>(form, "lvPayRec");
                 list.Items[0].SubItems[1].Text = "stale";
                 Ui.Set(form, "refPaying", 4);
                 Ui.Messages.Clear();
                 Ui.Click(form, "btnRefPaying_Click");
                 Assert.Contains("收益结算已更新", Ui.Messages.Single());
                 Assert.Equal(Records(form)[0] + ">申请中", Row(list.Items.Cast<ListViewItem>().Single()));
-                Assert.Equal("0.0", F<Label>(form, "labMyEarn").Text);
-                Assert.False(F<Button>(form, "btnRefPaying").Enabled);
+                Assert.Equal("0.0", Ui.Find<Label>(form, "labMyEarn").Text);
+                Assert.False(Ui.Find<Button>(form, "btnRefPaying").Enabled);
             });
         }
 
@@ -122,23 +115,23 @@ namespace SyriNix.Tests
             {
                 FormMain form = Open();
                 Ui.Click(form, "btnScore_Click");
-                Assert.True(F<Panel>(form, "plScore").Visible);
-                Assert.False(F<ListView>(form, "lvPayRec").Visible);
-                Assert.False(F<Panel>(form, "plBuy").Visible);
+                Assert.True(Ui.Find<Panel>(form, "plScore").Visible);
+                Assert.False(Ui.Find<ListView>(form, "lvPayRec").Visible);
+                Assert.False(Ui.Find<Panel>(form, "plBuy").Visible);
                 Ui.Click(form, "btnPayInfo_Click");
-                Assert.False(F<Panel>(form, "plScore").Visible);
-                Assert.True(F<ListView>(form, "lvPayRec").Visible);
-                Assert.True(F<Panel>(form, "plBuy").Visible);
-                Assert.True(F<Button>(form, "btnOtherVer").Visible);
+                Assert.False(Ui.Find<Panel>(form, "plScore").Visible);
+                Assert.True(Ui.Find<ListView>(form, "lvPayRec").Visible);
+                Assert.True(Ui.Find<Panel>(form, "plBuy").Visible);
+                Assert.True(Ui.Find<Button>(form, "btnOtherVer").Visible);
             });
         }
 
         private static void Bank(FormMain form, int index, string user, string branch, string account)
         {
-            F<ComboBox>(form, "cbBankName").SelectedIndex = index;
-            F<TextBox>(form, "txtBankUser").Text = user;
-            F<TextBox>(form, "txtBank").Text = branch;
-            F<TextBox>(form, "txtBankAccount").Text = account;
+            Ui.Find<ComboBox>(form, "cbBankName").SelectedIndex = index;
+            Ui.Find<TextBox>(form, "txtBankUser").Text = user;
+            Ui.Find<TextBox>(form, "txtBank").Text = branch;
+            Ui.Find<TextBox>(form, "txtBankAccount").Text = account;
             Ui.Messages.Clear();
             Ui.Click(form, "btnBankOk_Click");
         }
@@ -153,9 +146,9 @@ namespace SyriNix.Tests
                 Bank(form, 2, "张三", "北京分行", "6222000011112222");
                 Assert.Contains("保存成功!", Ui.Messages);
                 Assert.Equal("2|张三|北京分行|6222000011112222", string.Join("|", new[] { "paytype", "payuser", "paybank", "payaccount" }.Select(c => Ui.Column(Network.UserEmail, c))));
-                Assert.False(F<ComboBox>(form, "cbBankName").Enabled);
-                Assert.False(F<TextBox>(form, "txtBankAccount").Enabled);
-                Assert.False(F<Button>(form, "btnBankOk").Enabled);
+                Assert.False(Ui.Find<ComboBox>(form, "cbBankName").Enabled);
+                Assert.False(Ui.Find<TextBox>(form, "txtBankAccount").Enabled);
+                Assert.False(Ui.Find<Button>(form, "btnBankOk").Enabled);
             });
         }
 
@@ -173,7 +166,7 @@ namespace SyriNix.Tests
                 Bank(form, 5, "李四", "", "");
                 Assert.Equal("保存失败,请按要求填写.", Ui.Messages.Single());
                 Assert.Equal("", Ui.Column(email, "paytype"));
-                Assert.True(F<Button>(form, "btnBankOk").Enabled);
+                Assert.True(Ui.Find<Button>(form, "btnBankOk").Enabled);
                 Bank(form, 5, "李四", "", "li@alipay.example");
                 Assert.Contains("保存成功!", Ui.Messages);
                 Assert.Equal("5", Ui.Column(email, "paytype"));
@@ -189,7 +182,7 @@ namespace SyriNix.Tests
                 string[] pages = { "GouMai", "GouMai30", "GouMai3" };
                 for (int i = 0; i < 3; i++)
                 {
-                    F<RadioButton>(form, "radioButton" + (i + 1)).Checked = true;
+                    Ui.Find<RadioButton>(form, "radioButton" + (i + 1)).Checked = true;
                     string uri = null;
                     Ui.When<FormPay>(pay => { uri = (string)Ui.Get(pay, "uri"); pay.Close(); });
                     Ui.Click(form, "btnBuy_Click");
@@ -210,7 +203,7 @@ namespace SyriNix.Tests
                     bool shown = false;
                     Ui.When<VerForm>(ver =>
                     {
-                        shown = F<Panel>(ver, "verPanel").Visible && F<PictureBox>(ver, "verPictureBox").Image != null;
+                        shown = Ui.Find<Panel>(ver, "verPanel").Visible && Ui.Find<PictureBox>(ver, "verPictureBox").Image != null;
                         ver.Close();
                     });
                     Ui.Click(form, handler);
@@ -228,7 +221,7 @@ namespace SyriNix.Tests
                 FormMain form = Open();
                 Ui.Click(form, "btnScore_Click");
                 Ui.Click(form, "btnDuiHuan_Click");
-                Assert.True(F<Label>(form, "labDuiHuanTip").Visible);
+                Assert.True(Ui.Find<Label>(form, "labDuiHuanTip").Visible);
             });
         }
     }
