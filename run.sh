@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
-# Installs what SyriNix needs (Debian packages), starts MariaDB with the schema and the stand-in
-# service, builds, then runs the tests under Xvfb (`./run.sh test`) or the program on this display
-# (`./run.sh start`).
+# Installs what SyriNix needs (Debian packages), starts MariaDB with the schema and this checkout's
+# stand-in service (stopping one started from another folder), builds, then runs the tests under
+# Xvfb (`./run.sh test`) or the program on this display (`./run.sh start`).
 set -euo pipefail
 cd "$(dirname "$0")"
 PORT=8180
@@ -11,7 +11,7 @@ export MONO_IOMAP=all FONTCONFIG_FILE=$PWD/fonts.conf
 mkdir -p .run
 
 need=""
-for p in mono-devel xvfb mariadb-server xdg-utils gcc fonts-wqy-microhei; do dpkg -s "$p" >/dev/null 2>&1 || need="$need $p"; done
+for p in mono-devel xvfb mariadb-server xdg-utils gcc fonts-wqy-microhei iproute2; do dpkg -s "$p" >/dev/null 2>&1 || need="$need $p"; done
 if [ -n "$need" ]; then
     apt-get update -qq
     DEBIAN_FRONTEND=noninteractive apt-get install -y -qq $need >/dev/null
@@ -30,6 +30,11 @@ mysql -e "CREATE DATABASE IF NOT EXISTS syrinix CHARACTER SET utf8mb4;
 mysql syrinix < src/schema.sql
 
 dotnet build -nologo -v q stubs/Service/Service.csproj
+pid=$(ss -Hltnp "sport = :$PORT" | sed -n 's/.*pid=\([0-9]*\),.*/\1/p')
+if [ -n "$pid" ] && [ "$(readlink /proc/$pid/cwd)" != "$(pwd -P)" ]; then
+    kill "$pid"
+    while kill -0 "$pid" 2>/dev/null; do sleep 0.2; done
+fi
 if ! (exec 3<>/dev/tcp/127.0.0.1/$PORT) 2>/dev/null; then
     (mono stubs/Service/bin/Debug/net48/SyriNixService.exe $PORT "$CONN" stubs .run/sms_outbox.txt >.run/service.log 2>&1 &)
     for _ in $(seq 30); do (exec 3<>/dev/tcp/127.0.0.1/$PORT) 2>/dev/null && break; sleep 1; done
