@@ -36,9 +36,8 @@ namespace SyriNix
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void DelValue(string key)
 		{
-			// Only the in-memory copy changes; the removal reaches disk only if a later SetValue
-			// saves.
 			AppConfig.config.AppSettings.Settings.Remove(key);
+			AppConfig.config.Save(ConfigurationSaveMode.Modified);
 		}
 
 		/// <summary>

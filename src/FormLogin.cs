@@ -509,6 +509,7 @@ namespace SyriNix
                 this.myData = new MyDataSql(this.dataCon, "User_email", this.cacheUser, this.isAct);
                 if (!this.myData.DataOK)
                 {
+                    this.cacheUser = null;
                     Mbase.SetReg("reade_mess", "");
                     Mbase.SetReg("isAutoLogin", "");
                     e.Cancel = true;

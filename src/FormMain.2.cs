@@ -275,8 +275,9 @@ namespace SyriNix
         {
             string url = webBrowser1.StatusText;
             e.Cancel = true;
-            if (url.IndexOf("http://") >= 0)
-                Process.Start(url);
+            Uri uri;
+            if (Uri.TryCreate(url, UriKind.Absolute, out uri) && uri.Scheme == Uri.UriSchemeHttp)
+                Process.Start(uri.AbsoluteUri);
         }
 
         private void btnPayInfo_Click(object sender, EventArgs e)
@@ -477,7 +478,7 @@ namespace SyriNix
         {
             Pen p = new System.Drawing.Pen(Color.Red, 1);
             e.Graphics.DrawLine(p, 0, 28, 08+705, 28);
-            e.Dispose();
+            p.Dispose();
         }
 
         private void btnNewPwOk_Click(object sender, EventArgs e)
@@ -498,7 +499,7 @@ namespace SyriNix
                     }
                     else
                     {
-                        if (txtNewPw.Text.Trim() == txtNewPw2.Text)
+                        if (txtNewPw.Text.Trim() == txtNewPw2.Text.Trim())
                         {
                             List<String[]> list = new List<String[]>();
                             this.myData.MyList(list, "User_key", txtNewPw.Text.Trim());

@@ -32,7 +32,7 @@ namespace SyriNix
             }
             if (string.IsNullOrEmpty(myData.MyQuery(Network.UserEmail, "MyQuestion1")) || txtAnswer.Text.Trim() == myData.MyQuery(Network.UserEmail, "MyAnswer1"))
             {
-                if (!string.IsNullOrEmpty(txtNewAnswer.Text))
+                if (!string.IsNullOrEmpty(txtNewAnswer.Text.Trim()))
                 {
                     List<string[]> lstr = new List<string[]>();
                     myData.MyList(lstr,@"MyQuestion1", cbQuestion.Text);
@@ -131,7 +131,7 @@ namespace SyriNix
             if (MessageBox.Show(@"您的账户余额为：" + myEarn.ToString("#0.0") + @"元，可提现" + t + @"元，马上体验“秒结”功能，快速提走您的积分。", @"提示", MessageBoxButtons.OKCancel, MessageBoxIcon.Information) != DialogResult.OK) return;
             
             var s = Mbase.GetTime(Network.GetStr(3)).ToString("yyyy-MM-dd HH:mm");
-            if (s == @"0")
+            if (s == Mbase.GetTime(@"0").ToString("yyyy-MM-dd HH:mm"))
             {
                 MessageBox.Show(@"时间验证失败，内部不最大，积分暂时无法提现。", @"对不起", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
@@ -227,6 +227,7 @@ namespace SyriNix
             lvPayRec.Visible = false;
             if (!Network.IsConnectNetwork(Variable.问小王之纯真服务器()))
             {
+                lvPayRec.Visible = true;
                 MessageBox.Show(@"亲，您的网络断开了。请先打开网络连接，然后再登录。谢谢！", @"抱歉", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
@@ -309,7 +310,7 @@ namespace SyriNix
                 mLv.SubItems.Add(mLs[8]);
                 if ((dt - Convert.ToDateTime(mLs[0])).Days >= 15)
                 {
-                    mLv.SubItems.Add(mLs[9]);
+                    mLv.SubItems.Add(mLs.Length > 9 ? mLs[9] : @"已结算");
                 }
                 else
                 {

@@ -120,12 +120,9 @@ namespace SyriNix
                     MessageBox.Show("账户资料已保存至服务器.", "友情链接", MessageBoxButtons.OK, MessageBoxIcon.Information);
                     if (!string.IsNullOrEmpty(this.txtAddress.Text.Trim()))
                     {
-                        // A tooltip is added only when the address is longer than 16 characters.
-                        // An empty address removes it.
-                        if (this.txtAddress.Text.Length > 16)
-                        {
-                            toolTip1.SetToolTip(this.label63, this.txtAddress.Text);
-                        }
+                        // A tooltip shows an address longer than 16 characters; a shorter or empty
+                        // address removes it.
+                        toolTip1.SetToolTip(this.label63, this.txtAddress.Text.Length > 16 ? this.txtAddress.Text : null);
                     }
                     else
                     {

@@ -110,7 +110,7 @@ namespace SyriNix
 
                 string[] temp = this.uri.Split('&');
 
-                webBrowserPay.Navigate(Network.GetStr(1) + "AccountEmail.aspx?tempToken=" + temp[1] + "&email=" + Network.UserEmail);
+                webBrowserPay.Navigate(Network.GetStr(1) + "AccountEmail.aspx?tempToken=" + temp[1] + "&email=" + Uri.EscapeDataString(Network.UserEmail));
             }
         }
 

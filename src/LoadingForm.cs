@@ -139,6 +139,7 @@ namespace SyriNix
                 loadFailed = true;
                 pbLoading.Visible = false;
                 btnLoadExit.Visible = true;
+                return;
             }
             Close();
         }//RunWorkerCompleted End
@@ -150,6 +151,7 @@ namespace SyriNix
             Mbase.SetReg("SyriNix_step", "Regedit");
             FormInitError fie = new FormInitError();
             fie.ShowDialog();
+            fie.Dispose();
             Close();
         }
 

@@ -46,6 +46,7 @@ namespace SyriNix
             RegistryKey MyKey2 = MyKey.CreateSubKey("AutoEran");
             MyKey2.SetValue(strName, strValue1);//第一个参数为Key的新值，第二个参数为名称
             MyKey2.Close();
+            MyKey.Close();
         }
 
         public static string GetReg(string strKey)
@@ -87,6 +88,7 @@ namespace SyriNix
         {
             RegistryKey MyKey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\AutoEran64");
             if (MyKey == null) { return false; }
+            MyKey.Close();
             return true;
         }
 

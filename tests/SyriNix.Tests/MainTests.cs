@@ -72,6 +72,9 @@ namespace SyriNix.Tests
                 // Read afresh from the file that this process's next start would read.
                 Configuration saved = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
                 Assert.Equal("3", saved.AppSettings.Settings["SkinNum"].Value);
+                // A deleted setting stays deleted for the next start.
+                typeof(FormMain).Assembly.GetType("SyriNix.AppConfig").GetMethod("DelValue").Invoke(null, new object[] { "SkinNum" });
+                Assert.Null(ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).AppSettings.Settings["SkinNum"]);
                 Ui.Call(form, "SetSkin", (short)0);
             });
         }

@@ -96,13 +96,16 @@ namespace SyriNix.Tests
             {
                 FormMain form = Open("MyOpenID", "wx-5", "MyEarn", "120");
                 Ui.Click(form, "btnApply_Click");
+                // A record kept from more than fifteen days ago (nine fields, as saved) shows as settled.
+                string old = "2020-01-02 10:00>100>0>3.0>5.0>100>92>92>00:00:00";
+                File.AppendAllText(Ui.Get(form, "userPath") + "payRec.txt", old + "\n");
                 ListView list = Ui.Find<ListView>(form, "lvPayRec");
                 list.Items[0].SubItems[1].Text = "stale";
                 Ui.Set(form, "refPaying", 4);
                 Ui.Messages.Clear();
                 Ui.Click(form, "btnRefPaying_Click");
                 Assert.Contains("收益结算已更新", Ui.Messages.Single());
-                Assert.Equal(Records(form)[0] + ">申请中", Row(list.Items.Cast<ListViewItem>().Single()));
+                Assert.Equal(new[] { Records(form)[0] + ">申请中", old + ">已结算" }, list.Items.Cast<ListViewItem>().Select(Row));
                 Assert.Equal("0.0", Ui.Find<Label>(form, "labMyEarn").Text);
                 Assert.False(Ui.Find<Button>(form, "btnRefPaying").Enabled);
             });
