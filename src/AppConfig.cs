@@ -1,11 +1,9 @@
 using System.Configuration;
-using System.Runtime.CompilerServices;
 
 namespace SyriNix
 {
 	internal class AppConfig
 	{
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static string GetValue(string key)
 		{
 			string result = null;
@@ -17,7 +15,6 @@ namespace SyriNix
 			return result;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void SetValue(string key, string value)
 		{
 			bool flag = AppConfig.config.AppSettings.Settings[key] != null;
@@ -33,7 +30,6 @@ namespace SyriNix
 			AppConfig.config.Save(ConfigurationSaveMode.Modified);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void DelValue(string key)
 		{
 			AppConfig.config.AppSettings.Settings.Remove(key);

@@ -6,7 +6,6 @@ namespace SyriNix
     using System.ComponentModel;
     using System.Diagnostics;
     using System.Drawing;
-    using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
     using System.Windows.Forms;
 
@@ -39,7 +38,6 @@ namespace SyriNix
 
         [DllImport("user32.dll", EntryPoint="AnimateWindow")]
         private static extern bool AnimateWindow(IntPtr hwnd, int dwTime, int dwFlags);
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public FormLogin(bool isAct, short skinNum, bool reKey = false)
         {
             this.dataCon = string.Empty;
@@ -51,13 +49,11 @@ namespace SyriNix
             this.dataCon = Network.GetStr(2);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void btnClose_Click(object sender, EventArgs e)
         {
             base.Close();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void btnForPassword_Click(object sender, EventArgs e)
         {
             if (!string.IsNullOrEmpty(Network.InitStr))
@@ -75,19 +71,16 @@ namespace SyriNix
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void btnForPassword_MouseEnter(object sender, EventArgs e)
         {
             this.btnForPassword.ForeColor = Color.White;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void btnForPassword_MouseLeave(object sender, EventArgs e)
         {
             this.btnForPassword.ForeColor = Color.DodgerBlue;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void btnLogin_Click(object sender, EventArgs e)
         {
             this.load = false;
@@ -116,26 +109,22 @@ namespace SyriNix
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void btnLoginHelp_Click(object sender, EventArgs e)
         {
             Process.Start(Network.GetStr(1) + "login_help.jsp");
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void btnLoginHelp_MouseEnter(object sender, EventArgs e)
         {
             this.btnLoginHelp.ForeColor = Color.White;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void btnLoginHelp_MouseLeave(object sender, EventArgs e)
         {
             this.btnLoginHelp.BackColor = Color.Transparent;
             this.btnLoginHelp.ForeColor = Color.Teal;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void btnReg_Click(object sender, EventArgs e)
         {
             if (!string.IsNullOrEmpty(Network.InitStr))
@@ -152,19 +141,16 @@ namespace SyriNix
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void btnReg_MouseEnter(object sender, EventArgs e)
         {
             this.btnReg.ForeColor = Color.White;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void btnReg_MouseLeave(object sender, EventArgs e)
         {
             this.btnReg.ForeColor = Color.OrangeRed;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void cbAutoLogin_CheckedChanged(object sender, EventArgs e)
         {
             if (this.cbAutoLogin.Checked)
@@ -173,7 +159,6 @@ namespace SyriNix
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void cbRemPassword_CheckedChanged(object sender, EventArgs e)
         {
             if (!this.cbRemPassword.Checked)
@@ -182,13 +167,11 @@ namespace SyriNix
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void ff_KeyEvent(Point keyPoint)
         {
             base.Location = keyPoint;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void FormLogin_FormClosed(object sender, FormClosedEventArgs e)
         {
             if (Mbase.IsExistReg("User_email"))
@@ -199,7 +182,6 @@ namespace SyriNix
             AnimateWindow(base.Handle, 300, 0x50004);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void FormLogin_Load(object sender, EventArgs e)
         {
             this.cacheUser = Network.UserEmail;
@@ -267,13 +249,11 @@ namespace SyriNix
             AnimateWindow(base.Handle, 300, 0x40008);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void fr_RegEvent(Point regPoint)
         {
             base.Location = regPoint;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void Dispose(bool disposing)
         {
             if (disposing && (this.components != null))
@@ -283,7 +263,6 @@ namespace SyriNix
             base.Dispose(disposing);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void InitializeComponent()
         {
             this.panel1 = new Panel();
@@ -501,7 +480,6 @@ namespace SyriNix
             base.ResumeLayout(false);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void LoginBgWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             if (this.load)
@@ -551,7 +529,6 @@ namespace SyriNix
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void LoginBgWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             this.pbarLogin.Visible = false;
@@ -606,7 +583,6 @@ namespace SyriNix
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void wtxtUserAccout_TextChanged(object sender, EventArgs e)
         {
             if (this.labMsg.Text != "绿色安全，定制用户操作，交易、浏览全自动！")
@@ -616,7 +592,6 @@ namespace SyriNix
         }
         public bool IsLogin
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this.isLogin;
@@ -625,14 +600,12 @@ namespace SyriNix
 
         public MyDataSql MyData
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this.myData;
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void WndProc(ref Message m)
         {
             switch (m.Msg)
@@ -662,7 +635,6 @@ namespace SyriNix
 
         public bool IsAct
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this.isAct;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.IO;
 using System.Linq.Expressions;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Security.Cryptography;
 using Microsoft.Win32;
@@ -22,7 +21,6 @@ namespace SyriNix
     public partial class FormMain : Form
     {
         #region 设置密保入口方法
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void btnNewAnswerOk_Click(object sender, EventArgs e)
         {
             if (!Network.IsConnectNetwork(Variable.问小王之纯真服务器()))
@@ -59,7 +57,6 @@ namespace SyriNix
         
         #region *皮肤方法入口*
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void btnSkin_Click(object sender, EventArgs e)
         {
             SetSkin ss = new SetSkin(skinNum);
@@ -73,19 +70,16 @@ namespace SyriNix
 
         #region 顶栏广告标签事件方法入口
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void labTopAd_MouseEnter(object sender, EventArgs e)
         {
             labTopAd.ForeColor = Color.Yellow;
         }
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void labTopAd_MouseDown(object sender, MouseEventArgs e)
         {
             labTopAd.ForeColor = Color.Goldenrod;
         }
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void labTopAd_MouseLeave(object sender, EventArgs e)
         {
             labTopAd.ForeColor = Color.Khaki;
@@ -93,7 +87,6 @@ namespace SyriNix
         
         #endregion 顶栏广告标签事件方法入口
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void btnApply_Click(object sender, EventArgs e)
         {
             if (!Network.IsConnectNetwork(Variable.问小王之纯真服务器()))
@@ -183,7 +176,6 @@ namespace SyriNix
             wToFile(userPath + @"payRec.txt", strl);
         }
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void FormMain_SizeChanged(object sender, EventArgs e)
         {
             if (WindowState == FormWindowState.Minimized && Convert.ToBoolean(Mbase.GetReg("ToScaleBar")))
@@ -221,7 +213,6 @@ namespace SyriNix
             lvPayRec.EndUpdate();
         }
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void btnRefPaying_Click(object sender, EventArgs e)
         {
             lvPayRec.Visible = false;
@@ -248,7 +239,6 @@ namespace SyriNix
             refPaying++;
         }
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void iniLvPay()
         {
             lvPayRec.Columns.Add("申请时间", "申请时间");
@@ -284,7 +274,6 @@ namespace SyriNix
             lvPayRec.Columns[9].Width = mWidth / 9;
         }
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void setLvPay(string[] ls)
         {
             var dt = Mbase.GetTime(Network.GetStr(3));
@@ -336,7 +325,6 @@ namespace SyriNix
             lvPayRec.EndUpdate();
         }
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void wToFile(string path, string s)
         {
             if (!File.Exists(path))
@@ -355,7 +343,6 @@ namespace SyriNix
             }
         }
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void btnOtherVer_Click(object sender, EventArgs e)
         {
             VerForm vForm = new VerForm(0, skinNum, string.Empty);

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Collections.Generic;
 using MySql.Data.MySqlClient;
-using System.Runtime.CompilerServices;
 
 namespace SyriNix
 {
@@ -16,23 +15,19 @@ namespace SyriNix
 
         public bool DataOK
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return dataOK; }
         }
 
         public string TipMsg
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return tipMsg; }
         }
 
         public int TblRows
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return tblRows; }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public MyDataSql(string connStr, string header, string value, bool act = false)
         {
             tipMsg = string.Empty;
@@ -71,7 +66,6 @@ namespace SyriNix
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool MyAdd(string prikey, List<string[]> ls)
         {
             if (tbl == null)
@@ -101,7 +95,6 @@ namespace SyriNix
             return UpData();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public string MyQuery(string prikey, string key)
         {
             if (tbl == null)
@@ -117,7 +110,6 @@ namespace SyriNix
             return row[key].ToString();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public bool MyDel(string prikey)
         {
             if (tbl == null)
@@ -138,7 +130,6 @@ namespace SyriNix
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private bool UpData()
         {
             try
@@ -159,7 +150,6 @@ namespace SyriNix
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public List<string[]> MyList(List<string[]> ls, string key, string value)
         {
             string[] str = new string[2] { key, value };
