@@ -7,8 +7,7 @@ namespace SyriNix
 		public static string GetValue(string key)
 		{
 			string result = null;
-			bool flag = AppConfig.config.AppSettings.Settings[key] != null;
-			if (flag)
+			if (AppConfig.config.AppSettings.Settings[key] != null)
 			{
 				result = AppConfig.config.AppSettings.Settings[key].Value;
 			}
@@ -17,8 +16,7 @@ namespace SyriNix
 
 		public static void SetValue(string key, string value)
 		{
-			bool flag = AppConfig.config.AppSettings.Settings[key] != null;
-			if (flag)
+			if (AppConfig.config.AppSettings.Settings[key] != null)
 			{
 				AppConfig.config.AppSettings.Settings[key].Value = value;
 			}
