@@ -179,7 +179,7 @@ namespace SyriNix
                 Mbase.SetReg("isRemPw", this.cbRemPassword.Checked.ToString());
                 Mbase.SetReg("isAutoLogin", this.cbAutoLogin.Checked.ToString());
             }
-            AnimateWindow(base.Handle, 300, 0x50004);
+            AnimateWindow(base.Handle, 300, Mbase.AW_SLIDE | Mbase.AW_HIDE | Mbase.AW_VER_POSITIVE);
         }
 
         private void FormLogin_Load(object sender, EventArgs e)
@@ -246,7 +246,7 @@ namespace SyriNix
                     this.BackgroundImage = Resources.default_bg;
                     break;
             }
-            AnimateWindow(base.Handle, 300, 0x40008);
+            AnimateWindow(base.Handle, 300, Mbase.AW_SLIDE | Mbase.AW_VER_NEGATIVE);
         }
 
         private void fr_RegEvent(Point regPoint)
@@ -610,17 +610,17 @@ namespace SyriNix
         {
             switch (m.Msg)
             {
-                case 0x84:
+                case Mbase.WM_NCHITTEST:
                 {
                     base.DefWndProc(ref m);
-                    if (m.Result.ToInt32() == 1)
+                    if (m.Result.ToInt32() == Mbase.HTCLIENT)
                     {
-                        m.Result = new IntPtr(2);
+                        m.Result = new IntPtr(Mbase.HTCAPTION);
                         return;
                     }
                     break;
                 }
-                case 0xa3:
+                case Mbase.WM_NCLBUTTONDBLCLK:
                     return;
 
                 case 13:

@@ -477,7 +477,7 @@ namespace SyriNix
         private void tableLayoutPanel4_Paint(object sender, PaintEventArgs e)
         {
             Pen p = new System.Drawing.Pen(Color.Red, 1);
-            e.Graphics.DrawLine(p, 0, 28, 08+705, 28);
+            e.Graphics.DrawLine(p, 0, 28, 713, 28);
             p.Dispose();
         }
 

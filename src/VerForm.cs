@@ -50,19 +50,17 @@ namespace SyriNix
         {
             switch (m.Msg)
             {
-                // WM_NCLBUTTONDBLCLK is swallowed so a double-click on the drag area does not
-                // maximize the form.
-                case 0xA3:
+                // Swallowed so a double-click on the drag area does not maximize the form.
+                case Mbase.WM_NCLBUTTONDBLCLK:
                 return;
-                // WM_NCHITTEST: a click on the client area (HTCLIENT, 1) is reported as the
-                // caption (HTCAPTION, 2), so the borderless form can be dragged from anywhere that
-                // has no control on it.
-                case 0x84:
+                // A click on the client area is reported as the caption, so the borderless form
+                // can be dragged from anywhere that has no control on it.
+                case Mbase.WM_NCHITTEST:
                     {
                         base.DefWndProc(ref m);
-                        if (m.Result.ToInt32() == 1)
+                        if (m.Result.ToInt32() == Mbase.HTCLIENT)
                         {
-                            m.Result = new IntPtr(2);
+                            m.Result = new IntPtr(Mbase.HTCAPTION);
                             return;
                         }
                         break;
@@ -163,8 +161,8 @@ namespace SyriNix
                     break;
 
             }
-            // AW_BLEND (0x80000) fades the form in over 200 ms.
-            AnimateWindow(Handle, 200, 0x80000);
+            // Fades the form in over 200 ms.
+            AnimateWindow(Handle, 200, Mbase.AW_BLEND);
         }
 
 
@@ -241,8 +239,8 @@ namespace SyriNix
 
         private void VerForm_FormClosed(object sender, FormClosedEventArgs e)
         {
-            // AW_BLEND | AW_HIDE (0x90000) fades the window out over 200 ms as it closes.
-            AnimateWindow(Handle, 200, 0x90000);
+            // Fades the window out over 200 ms as it closes.
+            AnimateWindow(Handle, 200, Mbase.AW_BLEND | Mbase.AW_HIDE);
         }
 
         protected override void Dispose(bool disposing)
