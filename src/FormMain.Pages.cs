@@ -8,7 +8,6 @@ using System.Drawing;
 using System.Diagnostics;
 using System.Collections.Generic;
 using System.ComponentModel;
-using MySql.Data;
 
 #endregion
 

@@ -2,19 +2,8 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Collections.Generic;
-using System.Text;
 using System.IO;
-using System.Linq.Expressions;
 using System.Threading;
-using System.Security.Cryptography;
-using Microsoft.Win32;
-using MySql.Data.MySqlClient;
-using System.Windows.Forms.VisualStyles;
-using System.Net.NetworkInformation;
-using System.Resources;
-using System.Security.Permissions;
-using System.Security.Policy;
-using System.Dynamic;
 
 namespace SyriNix
 {
@@ -130,8 +119,8 @@ namespace SyriNix
                 return;
             }
             var f = Convert.ToInt32(t * 0.92) / (double)t * 100;
-            string strl = s + ">" + t + ">" + 0 + ">" + Convert.ToDouble(t * 0.03).ToString("#0.0") +
-                          ">" + Convert.ToDouble(t * 0.05).ToString("#0.0") + ">" + t + ">" + (int)(t * 0.92) +
+            string strl = s + ">" + t + ">" + 0 + ">" + (t * 0.03).ToString("#0.0") +
+                          ">" + (t * 0.05).ToString("#0.0") + ">" + t + ">" + (int)(t * 0.92) +
                           ">" + f.ToString("#") + ">00:00:00";
             myEarn = myEarn - t;
             Mbase.SetReg("MyEarn", myEarn.ToString("#0.0"));

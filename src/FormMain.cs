@@ -452,27 +452,27 @@ namespace SyriNix
             else if (zongfen >= 550000 && zongfen < 700000)
             {
                 this.picBoxClass.Image = Properties.Resources.class16;
-                this.labTitle.Text = "超神员工"; ;
+                this.labTitle.Text = "超神员工";
             }
             else if (zongfen >= 700000 && zongfen < 900000)
             {
                 this.picBoxClass.Image = Properties.Resources.class17;
-                this.labTitle.Text = "超神员工"; ;
+                this.labTitle.Text = "超神员工";
             }
             else if (zongfen >= 900000 && zongfen < 1300000)
             {
                 this.picBoxClass.Image = Properties.Resources.class18;
-                this.labTitle.Text = "超神员工"; ;
+                this.labTitle.Text = "超神员工";
             }
             else if (zongfen >= 1300000 && zongfen < 1800000)
             {
                 this.picBoxClass.Image = Properties.Resources.class19;
-                this.labTitle.Text = "最强决斗者"; ;
+                this.labTitle.Text = "最强决斗者";
             }
             else if (zongfen >= 1800000)
             {
                 this.picBoxClass.Image = Properties.Resources.class20;
-                this.labTitle.Text = "荣耀王者"; ;//最高级别称号
+                this.labTitle.Text = "荣耀王者";//最高级别称号
             }
         }
         #endregion

@@ -73,13 +73,12 @@ namespace SyriNix
             if (MyKey == null) { return false; }
             string[] strs = MyKey.GetValueNames();
             MyKey.Close();
-            for (int i = 0; i < strs.Length; )
+            for (int i = 0; i < strs.Length; i++)
             {
                 if (strs[i] == strName)
                 {
                     return true;
                 }
-                i++;
             }
             return false;
         }
@@ -150,7 +149,6 @@ namespace SyriNix
                 {
                     ret.AppendFormat("{0:X2}", b);
                 }
-                ret.ToString();
                 return ret.ToString();
             }
             catch { return null; }

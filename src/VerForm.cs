@@ -9,7 +9,6 @@ namespace SyriNix
 {
     public class VerForm : Form
     {
-        // Fields
         private IContainer components;
         private Button btnVClose;
         private Button button1;
