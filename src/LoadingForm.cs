@@ -84,7 +84,7 @@ namespace SyriNix
         private void bgWorkerLoading_DoWork(object sender, DoWorkEventArgs e)
         {
             BackgroundWorker worker = sender as BackgroundWorker;
-            Network.InitStr = Network.GetHtml(Mbase.Mluck(startStr, "") + cycleStr, "Beat");
+            Network.InitStr = Network.GetHtml(Mbase.Decrypt(startStr, "") + cycleStr, "Beat");
             
             worker.ReportProgress(80, "心跳获取完成");
 

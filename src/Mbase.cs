@@ -41,7 +41,7 @@ namespace SyriNix
 
         public static void SetReg(string strName, string strValue)
         {
-            string strValue1 = Mentry(strValue, "REGKEYPH");
+            string strValue1 = Encrypt(strValue, "REGKEYPH");
             RegistryKey MyKey = Registry.CurrentUser.OpenSubKey("SOFTWARE", true);
             RegistryKey MyKey2 = MyKey.CreateSubKey("AutoEran");
             MyKey2.SetValue(strName, strValue1);//第一个参数为Key的新值，第二个参数为名称
@@ -51,19 +51,19 @@ namespace SyriNix
 
         public static string GetReg(string strKey)
         {
-            RegistryKey MyKe3 = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\AutoEran");
-            if (MyKe3 == null) { return null; }
-            string[] strs = MyKe3.GetValueNames();
+            RegistryKey MyKey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\AutoEran");
+            if (MyKey == null) { return null; }
+            string[] strs = MyKey.GetValueNames();
             foreach (string item in strs)
             {
                 if (item == strKey)
                 {
-                    string strValue = Mluck(MyKe3.GetValue(strKey).ToString(), "REGKEYPH");
-                    MyKe3.Close();
+                    string strValue = Decrypt(MyKey.GetValue(strKey).ToString(), "REGKEYPH");
+                    MyKey.Close();
                     return strValue;
                 }
             }
-            MyKe3.Close();
+            MyKey.Close();
             return null;
         }
 
@@ -131,7 +131,7 @@ namespace SyriNix
             return s;
         }
 
-        public static string Mentry(string eString, string eKey = "")
+        public static string Encrypt(string eString, string eKey = "")
         {
             string Key = (eKey == "") ? @"DEFKEYPH" : eKey;
             try
@@ -154,7 +154,7 @@ namespace SyriNix
             catch { return null; }
         }
 
-        public static string Mluck(string dString, string dKey = "")
+        public static string Decrypt(string dString, string dKey = "")
         {
             string Key = (dKey == "") ? @"DEFKEYPH" : dKey;
             try

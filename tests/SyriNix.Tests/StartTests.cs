@@ -21,7 +21,7 @@ namespace SyriNix.Tests
 
                 bool errorShown = false;
                 Ui.When<FormInitError>(dialog => { errorShown = true; dialog.Close(); });
-                LoadingForm down = new LoadingForm(Mbase.Mentry("http://127.0.0.1:1/beat?"), "", false, 0);
+                LoadingForm down = new LoadingForm(Mbase.Encrypt("http://127.0.0.1:1/beat?"), "", false, 0);
                 down.ShowDialog();
                 Assert.True(down.LoadFailed);
                 Assert.True(errorShown);

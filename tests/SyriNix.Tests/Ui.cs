@@ -173,7 +173,7 @@ namespace SyriNix.Tests
         /// <summary>Fetches the heartbeat from the stand-in service as the loading form does.</summary>
         public static void Beat()
         {
-            Network.InitStr = Network.GetHtml(Mbase.Mluck(Setting("StartStr")) + Setting("CycleStr"), "Beat");
+            Network.InitStr = Network.GetHtml(Mbase.Decrypt(Setting("StartStr")) + Setting("CycleStr"), "Beat");
             Assert.Contains("\"ex\":1", Network.InitStr);
         }
 
