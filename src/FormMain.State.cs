@@ -38,7 +38,7 @@ namespace SyriNix
         private string appDate;
         private int refPaying;
         private bool getCode;
-        private string monCharts;
+        private string phoneCode;
         private System.Windows.Forms.Timer getCodeTimer;
         private int runSeconds;
 
@@ -165,12 +165,12 @@ namespace SyriNix
         }
 
         /// <summary>
-        /// Sends the code (monCharts) to the phone in txtAPhone through the service.
+        /// Sends the code (phoneCode) to the phone in txtAPhone through the service.
         /// </summary>
         private void bgWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             string phone = (string)this.Invoke(new Func<string>(() => this.txtAPhone.Text.Trim()));
-            e.Result = Network.GetHtml(Network.GetStr(1) + "sms.aspx?phone=" + Uri.EscapeDataString(phone) + "&code=" + this.monCharts, "Sms");
+            e.Result = Network.GetHtml(Network.GetStr(1) + "sms.aspx?phone=" + Uri.EscapeDataString(phone) + "&code=" + this.phoneCode, "Sms");
         }
 
         private void bgWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)

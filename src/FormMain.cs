@@ -203,13 +203,13 @@ namespace SyriNix
                 this.getCodeTimer.Tick += GetCodeTimer_Tick;
                 this.getCodeTimer.Interval = 1000;
             }
-            string phONE = this.txtAPhone.Text.Trim();
-            if (string.IsNullOrEmpty(phONE))
+            string phone = this.txtAPhone.Text.Trim();
+            if (string.IsNullOrEmpty(phone))
             {
                 MessageBox.Show("请输入更换手机号;新增客户请在个人信息录入页面填写!");
                 return;
             }
-            else if (phONE == myData.MyQuery(Network.UserEmail, "phoneNum"))
+            else if (phone == myData.MyQuery(Network.UserEmail, "phoneNum"))
             {
                 MessageBox.Show("绑定手机一致,无需重复验证;如更新多个手机请新开账号！");
                 this.panelCode.Visible = false;
@@ -222,7 +222,7 @@ namespace SyriNix
             {
                 // Random.Next excludes its upper bound, so the code is a six-digit value from
                 // 100000 to 999998.
-                monCharts = this.random.Next(100000, 999999).ToString();
+                phoneCode = this.random.Next(100000, 999999).ToString();
                 // The resend countdown is 90 seconds and drives both the button text and the
                 // progress bar.
                 refPaying = 90;

@@ -133,7 +133,7 @@ namespace SyriNix.Tests
             {
                 string phone = "138" + new Random().Next(10000000, 99999999);
                 Assert.True(Send(f, phone) && Ui.Messages.Count == 0);
-                Assert.Contains(phone + " " + Ui.Get(f, "monCharts"), File.ReadAllLines(Outbox));
+                Assert.Contains(phone + " " + Ui.Get(f, "phoneCode"), File.ReadAllLines(Outbox));
                 Control button = C(f, "btnGetCode");
                 ProgressBar bar = (ProgressBar)C(f, "pbGetCode");
                 Assert.True(bar.Visible && !button.Enabled);
@@ -154,7 +154,7 @@ namespace SyriNix.Tests
             {
                 Assert.False(Send(f, "13900000000") || Send(f, " "));
                 Assert.False(C(f, "panelCode").Visible);
-                Assert.Null(Ui.Get(f, "monCharts"));
+                Assert.Null(Ui.Get(f, "phoneCode"));
                 Assert.True(Send(f, "1380000000"));
                 Said("绑定手机一致", "请输入更换手机号", "验证码发送失败");
             }, "phoneNum", "13900000000");
