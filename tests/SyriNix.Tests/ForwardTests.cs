@@ -1,4 +1,4 @@
-// Ad forwarding (issue 5): a start from the main window runs the rolling log and the run timer's
+// Ad forwarding: a start from the main window runs the rolling log and the run timer's
 // points, earnings, class badge and minute sync, and the day change; a bad server time and an
 // account bound to another machine are refused, a first start binds this machine.
 using System;

@@ -1,4 +1,4 @@
-// The main window's start (issue 3): an account's row loaded into the window, the week's chart or
+// The main window's start: an account's row loaded into the window, the week's chart or
 // the "settled" notice, a skin picked and kept for the next start. (Minimising to the tray needs a
 // window manager, which the test display has not: it was tried by hand.)
 using System;
