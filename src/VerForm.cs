@@ -41,7 +41,7 @@ namespace SyriNix
         private Panel verPanel;
         private PictureBox verPictureBox;
 
-        [DllImport("user32.dll", CharSet = CharSet.None, ExactSpelling = false)]
+        [DllImport("user32.dll")]
         private static extern bool AnimateWindow(IntPtr hwnd, int dwTime, int dwFlags);
 
         
